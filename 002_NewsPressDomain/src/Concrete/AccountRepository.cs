@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Security.Cryptography;
+using NewsPress.Domain.Entity;
+using NewsPress.Domain.Abstract;
+using System.Data;
+using System.Data.Objects;
+
+namespace NewsPress.Domain.Concrete
+{
+    public class AccountRepository : IAccountRepository
+    {
+        private NewsContext context;
+
+        public AccountRepository(NewsContext ctx)
+        {
+            context = ctx;
+        }  
+
+        public static string getMd5Hash(string input)
+        {
+            MD5 md5Hash = MD5.Create();
+            // Convert the input string to a byte array and compute the hash.
+            byte[] data = md5Hash.ComputeHash(System.Text.Encoding.Default.GetBytes(input));
+            // Create a new Stringbuilder to collect the bytes
+            // and create a string.
+            System.Text.StringBuilder sBuilder = new System.Text.StringBuilder();
+            // Loop through each byte of the hashed data 
+            // and format each one as a hexadecimal string.
+            for (int i = 0; i < data.Length; i++)
+            {
+                sBuilder.Append(data[i].ToString("x2"));
+            }
+            // Return the hexadecimal string.
+            return sBuilder.ToString();
+        }
+
+        private static bool verifyMd5Hash(string input, string hash)
+        {
+            // Hash the input.
+            string hashOfInput = getMd5Hash(input);
+
+            // Create a StringComparer an compare the hashes.
+            StringComparer comparer = StringComparer.OrdinalIgnoreCase;
+
+            if (0 == comparer.Compare(hashOfInput, hash))
+                return true;
+            else
+                return false;
+        }
+
+        // ACCOUNT METHODS////////////////////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Return all registered users.
+        /// </summary>
+        public IEnumerable<User> Users
+        {
+            get
+            {
+                return context.Users.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Hash the password of a new user or mark an existing one modified, save changes.
+        /// </summary>
+        public void SaveUsers(User user)
+        {
+            if (user.UserId == 0)
+            {
+                user.Password = getMd5Hash(user.Password);
+                context.Users.Add(user);
+            }
+            else
+            {
+                context.Entry(user).State = EntityState.Modified;
+            }
+            context.SaveChanges();
+        }
+
+        /// <summary>
+        /// Return true if user registered.
+        /// </summary>
+        public bool ValidateUser(string username, string password)
+        {
+            User user = context.Users.FirstOrDefault(f => f.Username == username);
+
+            if (user != null)
+            {
+                if (user.UserRoles.FirstOrDefault(f => f.RoleName == "Block") == null)
+                    return verifyMd5Hash(password, user.Password);
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Delete user by detached object.
+        /// </summary>
+        public void DeleteUser(User user)
+        {
+            context.Entry(user).State = EntityState.Deleted;
+            context.SaveChanges();
+        }
+
+        /// <summary>
+        /// Return user by username.
+        /// </summary>
+        public User GetUserByName(string username)
+        {
+            User user = context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
+
+            if (user == null)
+            {
+                throw new Exception("User doesn't exist.");
+            }
+
+            return user;
+        }
+
+        /// <summary>
+        /// Replace password with new password.
+        /// </summary>
+        public void ChangePassword(string username, string newpassword)
+        {
+            User user = GetUserByName(username);
+            user.Password = getMd5Hash(newpassword);
+            context.Entry(user).State = EntityState.Modified;
+            context.SaveChanges();
+        }
+
+        //ROLE METHODS/////////////////////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Return all registered roles.
+        /// </summary>
+        public IEnumerable<UserRole> Roles
+        {
+            get
+            {
+                return context.Roles.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Add the role if its name is unique.
+        /// </summary>
+        public void CreateRole(string role)
+        {
+            if (context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == role.ToUpper()) == null)
+            {
+                context.Roles.Add(new UserRole { RoleName = role });
+            }
+        }
+
+        /// <summary>
+        /// Find role by name and delete.
+        /// </summary>
+        public bool DeleteRole(string role)
+        {
+            UserRole userRole = context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == role.ToUpper());
+
+            if (userRole != null)
+            {
+                context.Entry(userRole).State = EntityState.Deleted;
+                context.SaveChanges();
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Selects users by role and username.
+        /// </summary>
+        public IEnumerable<User> GetUsersInRole(string role, string userToMath)
+        {
+            if (role == String.Empty)
+            {
+                throw new Exception("Role shoud't be empty");
+            }
+
+            UserRole userRole = context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == role.ToUpper());
+
+            if (userRole == null)
+            {
+                throw new Exception((string.Format("Role {0} is no exist.", role)));
+            }
+
+            return (from user in userRole.Users
+                    where user.Username.ToUpper().Contains(userToMath.ToUpper()) || userToMath == String.Empty
+                    select user);
+        }
+
+        /// <summary>
+        /// Return all roles where user is in.
+        /// </summary>
+        public string[] GetRolesForUser(string username)
+        {
+            var objCtx = ((System.Data.Entity.Infrastructure.IObjectContextAdapter)context).ObjectContext;
+            objCtx.Refresh(RefreshMode.ClientWins, context.Users);
+
+            User user = context.Users.Local.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
+
+            if (user == null)
+            {
+                throw new Exception("User not exist.");
+            }
+
+            string[] s = user.UserRoles.Select(f => f.RoleName).ToArray();
+
+            return s;
+        }
+
+        /// <summary>
+        /// Remove user from role.
+        /// </summary>
+        public void RemoveUserFromRole(string username, string role)
+        {
+            UserRole userRole = context.Roles.FirstOrDefault(f => f.RoleName == role);
+
+            if (userRole == null)
+            {
+                throw new Exception("Role does not exist.");
+            }
+
+            User user = GetUserByName(username);
+            userRole.Users.Remove(user);
+
+            context.Entry(userRole).State = EntityState.Modified;
+            context.SaveChanges();
+        }
+
+        /// <summary>
+        /// Fill roles to users
+        /// </summary>
+        public void AddUserToRole(IEnumerable<User> users, string[] roles)
+        {
+            foreach (User user in users)
+            {
+                foreach (string role in roles)
+                {
+                    UserRole userRole = context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == role.ToUpper());
+                    user.UserRoles.Add(userRole);
+                }
+
+                context.Entry(user).State = EntityState.Modified;
+            }
+            context.SaveChanges();
+        }
+
+        /// <summary>
+        /// Return true if the role exists.
+        /// </summary>
+        public bool RoleExists(string roleName)
+        {
+            if (roleName == String.Empty)
+            {
+                throw new Exception("Role shoud't be empry.");
+            }
+
+            return context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == roleName.ToUpper()) == null ? false : true;
+        }
+    }
+}
