@@ -6,7 +6,6 @@ using Ninject;
 using NewsPress.Domain.Concrete;
 using NewsPress.Domain.Entity;
 using System.Web.Security;
-using NewsPress.Domain.Entity.State;
 using Ninject.Modules;
 using NewsPress.Infastr;
 using NewsPress.Domain.Abstract;

@@ -1,6 +1,7 @@
 using System.Web;
 using System.ComponentModel.DataAnnotations;
 using System.Web.Mvc;
+using CompareAttribute = System.Web.Mvc.CompareAttribute;
 
 namespace NewsPress.ViewModel
 {

@@ -5,8 +5,8 @@ using System.IO;
 using System.Security.Cryptography;
 using NewsPress.Domain.Entity;
 using NewsPress.Domain.Abstract;
-using System.Data;
-using System.Data.Objects;
+using System.Data.Entity;
+using System.Data.Entity.Core.Objects;
 
 namespace NewsPress.Domain.Concrete
 {
@@ -107,18 +107,11 @@ namespace NewsPress.Domain.Concrete
         }
 
         /// <summary>
-        /// Return user by username.
+        /// Return user by username, null if there is none.
         /// </summary>
         public User GetUserByName(string username)
         {
-            User user = context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
-
-            if (user == null)
-            {
-                throw new Exception("User doesn't exist.");
-            }
-
-            return user;
+            return context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
         }
 
         /// <summary>

@@ -23,15 +23,12 @@ namespace NewsPress.Domain.Concrete
         }
         public void EditeNews(News news)
         {
-            // Editing restamps NewsDate, so an edited article moves to the top of the newest-first
-            // list.
-            news.NewsDate = DateTime.Now;
-            context.Entry(news).State = System.Data.EntityState.Modified;
+            context.Entry(news).State = System.Data.Entity.EntityState.Modified;
             context.SaveChanges();
         }
         public void DeleteNews(News news)
         {
-            context.Entry(news).State = System.Data.EntityState.Deleted;
+            context.Entry(news).State = System.Data.Entity.EntityState.Deleted;
             context.SaveChanges();
         }
 

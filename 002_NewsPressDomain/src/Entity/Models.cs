@@ -129,4 +129,35 @@ namespace NewsPress.Domain.Entity
     }
 
     #endregion
+
+    #region Category
+
+    public class Category
+    {
+        public Category()
+        {
+            News = new HashSet<News>();
+        }
+
+        public int CategoryId { get; set; }
+        public String RuCategory { get; set; }
+        public String EnCategory { get; set; }
+
+        public virtual ICollection<News> News { get; set; }
+    }
+
+    #endregion
+
+    #region UserProfile
+
+    public class UserProfile
+    {
+        public int UserProfileId { get; set; }
+        public String FirstName { get; set; }
+        public String LastName { get; set; }
+        public DateTime? BirhtDate { get; set; }
+        public DateTime LastVisit { get; set; }
+    }
+
+    #endregion
 }
