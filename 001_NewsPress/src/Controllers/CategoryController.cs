@@ -34,7 +34,7 @@ namespace NewsPress.Controllers
                         RuCategory = f.RuCategory,
                         Link = Url.Action("Index", "News", new { category = f.EnCategory })
                     });
-            if (query != string.Empty) // Поиск
+            if (!String.IsNullOrEmpty(query)) // Поиск
                 newCats = newCats.Where(f => f.RuCategory.ToUpper().Contains(query.ToUpper()));
             return Json(newCats.Take(6));
         }

@@ -31,11 +31,12 @@ namespace NewsPress.Controllers
             IEnumerable<News> news;
             if (category != null&&category!=String.Empty)
             {
-                news = newsRepo.GetNewsByEnCategory(category).Where(f=>f.Visible);
+                news = newsRepo.GetNewsByEnCategory(category);
                 if (news == null)
                 {
                     throw new HttpException(404, "Страница не найдена");
                 }
+                news = news.Where(f=>f.Visible);
             }
             else
             {
@@ -132,7 +133,7 @@ namespace NewsPress.Controllers
             NewsViewModel viewModel = new NewsViewModel()
             {
                 Collections = news.Where(f=>f.Author.Username==User.Identity.Name 
-                                                            &&(f.Visible==draft||draft!=false)),
+                                                            &&(f.Visible!=draft||draft!=false)),
                 PageSize = 5,
                 PageIndex = page ?? 1,
                 CurrentCategory = category
