@@ -64,7 +64,7 @@ case "$1" in
         mysql -e "DROP DATABASE IF EXISTS newspress"
         start
         status=0
-        NEWSPRESS_URL="http://127.0.0.1:$PORT/" dotnet test tests/NewsPress.Tests.csproj -nologo || status=$?
+        NEWSPRESS_URL="http://127.0.0.1:$PORT/" dotnet test tests/NewsPress.Tests.csproj --no-build -nologo || status=$?
         stop
         exit $status ;;
     *) echo "usage: $0 start|stop|test"; exit 2 ;;

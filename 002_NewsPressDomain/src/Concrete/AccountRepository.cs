@@ -111,7 +111,9 @@ namespace NewsPress.Domain.Concrete
         /// </summary>
         public User GetUserByName(string username)
         {
-            return context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
+            User user = context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
+
+            return user;
         }
 
         /// <summary>
