@@ -45,8 +45,9 @@ namespace NewsPress.Tests
         [Fact]
         public void FrontPageListsVisibleNewsNewestFirstFiveAPage()
         {
-            var category = Category(Browser.Logon("admin", "admin"), "n1", "n2", "n3", "n4", "n5", "n6");
-            AddNews(Browser.Logon("admin", "admin"), "hidden", category, false);
+            var admin = Browser.Logon("admin", "admin");
+            var category = Category(admin, "n1", "n2", "n3", "n4", "n5", "n6");
+            AddNews(admin, "hidden", category, false);
             var reader = new Browser();
             var front = reader.Get("");
             Assert.Equal("n6", Titles(front).First());
