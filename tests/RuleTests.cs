@@ -1,4 +1,5 @@
 using System.Linq;
+using NewsPress.Domain.Concrete;
 using NewsPress.Infastr;
 using Xunit;
 
@@ -6,6 +7,13 @@ namespace NewsPress.Tests
 {
     public class RuleTests
     {
+        // On Mono, HttpUtility swaps in the web configuration system, which hides App.config from
+        // what reads it later: let EF read it before the helpers run.
+        public RuleTests()
+        {
+            new NewsContext().Database.Initialize(false);
+        }
+
         [Fact]
         public void MarkupBecomesSafeHtml()
         {
