@@ -33,7 +33,7 @@ namespace NewsPress.Tests
             var response = request.Result;
             Status = response.StatusCode;
             var location = response.Headers.Location;
-            Location = location == null ? null : location.IsAbsoluteUri ? location.PathAndQuery : location.OriginalString;
+            Location = location == null ? null : location.IsAbsoluteUri && location.Authority == Site.Authority ? location.PathAndQuery : location.OriginalString;
             return response.Content.ReadAsStringAsync().Result;
         }
 

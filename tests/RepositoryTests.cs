@@ -45,9 +45,13 @@ namespace NewsPress.Tests
         public void PasswordsAreHashedAndWrongOnesOrBlockedUsersRefused()
         {
             var user = NewUser("secret");
-            Assert.Equal(AccountRepository.getMd5Hash("secret"), user.Password);
+            Assert.NotEqual(NewUser("secret").Password, user.Password);
+            Assert.DoesNotContain(AccountRepository.getMd5Hash("secret"), user.Password);
             Assert.False(accounts.ValidateUser(user.Username, "wrong"));
             Assert.True(accounts.ValidateUser(user.Username, "secret"));
+            user.Password = AccountRepository.getMd5Hash("old");
+            accounts.SaveUsers(user);
+            Assert.True(accounts.ValidateUser(user.Username, "old"));
             accounts.AddUserToRole(new[] { user }, new[] { "Block" });
             Assert.False(accounts.ValidateUser(user.Username, "secret"));
         }
@@ -60,6 +64,9 @@ namespace NewsPress.Tests
             accounts.RemoveUserFromRole(user.Username.ToUpper(), "User");
             Assert.Equal(new[] { "Writer" }, accounts.GetRolesForUser(user.Username));
             Assert.Null(accounts.GetUserByName(Unique("none")));
+            var role = Unique("role");
+            accounts.CreateRole(role);
+            Assert.True(new AccountRepository(new NewsContext()).DeleteRole(role));
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace NewsPress.Tests
             Assert.Equal("<a href=\"http://x.ru/?a=1&amp;b\">x</a><br/><img width=\"10\" src=\"/i.png\"/> [a href='javascript:alert(1)']y[/a]",
                 NewsPressHelpers.PureString(null, "[a href='http://x.ru/?a=1&b']x[/a]\n[img 10 src='/i.png'] [a href='javascript:alert(1)']y[/a]"));
             Assert.Equal("&lti&gt<br/>", NewsPressHelpers.Comment(null, "<i>\n"));
+            Assert.Equal("<a href=\"/1\">a</a> <a href=\"/2\">b</a>", NewsPressHelpers.ReplaceA("[a href='/1']a[/a] [a href='/2']b[/a]"));
         }
 
         [Fact]

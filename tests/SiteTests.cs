@@ -51,6 +51,7 @@ namespace NewsPress.Tests
             var reader = new Browser();
             var front = reader.Get("");
             Assert.Equal("n6", Titles(front).First());
+            Assert.All(Enumerable.Range(0, 8).AsParallel().WithDegreeOfParallelism(8).Select(i => new Browser().Get("")), p => Assert.Equal(front, p));
             Assert.Contains("?category=" + category + "\"", front);
             var page = reader.Get("News/Index?category=" + category);
             Assert.Equal(new[] { "n6", "n5", "n4", "n3", "n2" }, Titles(page));
@@ -69,7 +70,10 @@ namespace NewsPress.Tests
             string name;
             var user = Browser.Register(out name);
             user.Post("News/News/" + id, "News.NewsId", id, "returnUrl", "/News/News/" + id, "NewCommentText", "мой <b>");
-            user.Post("News/News/" + id, "News.NewsId", id, "returnUrl", "/News/News/" + id, "NewCommentText", " ");
+            user.Post("News/News/" + id, "News.NewsId", id, "returnUrl", "http://example.com/", "NewCommentText", " ");
+            Assert.Equal("/", user.Location);
+            user.Post("News/News/" + id, "News.NewsId", id, "NewCommentText", " ");
+            Assert.Equal("/", user.Location);
             var page = new Browser().Get("News/News/" + id);
             Assert.Contains("до <a href=\"http://x.ru\">ссылка</a><br/><img width=\"5\" src=\"/i.png\"/>", page);
             Assert.Contains("<b>" + name + "</b>", page);
@@ -136,11 +140,13 @@ namespace NewsPress.Tests
             var category = Category(admin, "first");
             var json = admin.Post("Category/CategoryList", "query", category.ToUpper());
             Assert.Contains("\"Link\":\"/?category=" + category + "\"", json);
+            Assert.Contains("\"Link\":", admin.Post("Category/CategoryList"));
             admin.Post("News/AddNews", "Title", "second", "CategoryId", Regex.Match(json, "\"CategoryId\":(\\d+)").Groups[1].Value, "NewsText", "t", "Visible", "true");
             Assert.Equal(new[] { "second", "first" }, Titles(new Browser().Get("News/Index?category=" + category)));
             Assert.Contains("\"" + category + "\"", admin.Post("Category/GetCatArray"));
             var empty = RepositoryTests.Unique("e");
             admin.Post("Category/AddCategory", "RuCategory", empty, "EnCategory", "");
+            new Browser().Post("Category/AddCategory", "RuCategory", empty, "EnCategory", empty);
             Assert.DoesNotContain(empty, admin.Post("Category/GetCatArray"));
         }
 
@@ -166,6 +172,7 @@ namespace NewsPress.Tests
             var category = Category(admin, "old");
             var id = Id(admin, "old");
             var date = Stored(id).NewsDate;
+            admin.Post("News/News/" + id, "News.NewsId", id, "returnUrl", "/", "NewCommentText", "комментарий");
             admin.Post("News/Edit", "NewsId", id, "Title", "new", "NewsText", "правка", "Visible", "false");
             Assert.Equal("/News/News/" + id, admin.Location);
             Assert.Contains("правка", admin.Get("News/News/" + id));

@@ -43,13 +43,12 @@ namespace NewsPress
 
             RegisterGlobalFilters(GlobalFilters.Filters);
             RegisterRoutes(RouteTable.Routes);
-            ControllerBuilder.Current.SetControllerFactory(new NinjectControlerFactory(ctx));
-            IKernel kernel = new StandardKernel(new MembeshipInjection(ctx));
+            ControllerBuilder.Current.SetControllerFactory(new NinjectControlerFactory());
+            IKernel kernel = new StandardKernel(new MembeshipInjection());
             kernel.Inject(Membership.Provider);
             kernel.Inject(Roles.Provider);
         }
 
-        static NewsContext ctx = new NewsContext();
-        static IAccountRepository acr = new AccountRepository(ctx);
+        static IAccountRepository acr = new AccountRepository(new NewsContext());
     }
 }

@@ -50,7 +50,7 @@ namespace NewsPress.Controllers
             {
                 // Пытаемся зарегистрировать пользователя.
                 MembershipCreateStatus status;
-                MembershipUser userEntity = Membership.CreateUser(reg.Username, reg.Password, null, null, null, false, out status);
+                MembershipUser userEntity = Membership.CreateUser(reg.Username, reg.Password, null, null, null, true, out status);
 
                 // Если пользователь успешно создан, то авторизуем его
                 if (status == MembershipCreateStatus.Success)
@@ -124,7 +124,6 @@ namespace NewsPress.Controllers
                     user.UserProfile.FirstName = profile.FirstName == null ? String.Empty : profile.FirstName.Trim();
                     user.UserProfile.LastName = profile.LastName == null ? String.Empty : profile.LastName.Trim();
                     user.UserProfile.BirhtDate = profile.BirthDay;
-                    AccountRepository.SaveUsers(user);
                     if (profile.NewPassword != null)
                     {
                         if ((profile.OldPassword == null) && User.IsInRole("Admin") && (profile.Username == User.Identity.Name))
@@ -142,6 +141,7 @@ namespace NewsPress.Controllers
                             return View(profile);
                         }
                     }
+                    AccountRepository.SaveUsers(user);
                 }
             }
             return View(profile);

@@ -46,6 +46,7 @@ namespace NewsPress.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "Writer")]
         public ActionResult AddCategory(CategoryViewModel model)
         {
             if (ModelState.IsValid)

@@ -80,6 +80,8 @@ namespace NewsPress.Controllers
         [Authorize(Roles = "User")]
         public ActionResult News(NewsPostViewModel newspost,string returnUrl)
         {
+            if (String.IsNullOrEmpty(returnUrl) || !Url.IsLocalUrl(returnUrl))
+                returnUrl = Url.Action("Index", "News");
             if(ModelState.IsValid)
             {
                 News news = newsRepo.News.FirstOrDefault(f=>f.NewsId==newspost.News.NewsId);

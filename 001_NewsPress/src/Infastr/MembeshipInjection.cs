@@ -8,14 +8,10 @@ namespace NewsPress.Infastr
 {
     public class MembeshipInjection:NinjectModule
     {
-        private NewsContext Ctx;
-        public MembeshipInjection(NewsContext ctx)
-        {
-            Ctx = ctx;
-        }
         public override void Load()
         {
-            Bind<IAccountRepository>().To<AccountRepository>().WithConstructorArgument("ctx", Ctx);
+            Bind<NewsContext>().ToSelf().InScope(f => HttpContext.Current);
+            Bind<IAccountRepository>().To<AccountRepository>();
         }
     }
 }

@@ -45,7 +45,7 @@ namespace NewsPress.Infastr
         }
         public static string ReplaceA(string input)
         {
-            string pattern = @"\[a\s*href='(.*?)'](.+)\[/a\]";
+            string pattern = @"\[a\s*href='(.*?)'](.+?)\[/a\]";
             return Regex.Replace(input, pattern, m =>
             {
                 string url = m.Groups[1].Value;

@@ -9,7 +9,10 @@ namespace NewsPress.Infastr
     public class NewsPressMembershipProvider : MembershipProvider
     {
         [Inject]
-        public IAccountRepository AccountRepository { get; set; }
+        public IKernel Kernel { get; set; }
+
+        // A repository on the context of the current request.
+        private IAccountRepository AccountRepository { get { return Kernel.Get<IAccountRepository>(); } }
 
         public override bool ValidateUser(string username, string password)
         {
@@ -23,7 +26,7 @@ namespace NewsPress.Infastr
                 status = MembershipCreateStatus.DuplicateUserName;
                 return null;
             }
-            User user = new User { Username = username, Password = password, Status = true };
+            User user = new User { Username = username, Password = password, Status = isApproved };
             try
             {
                 AccountRepository.SaveUsers(user);

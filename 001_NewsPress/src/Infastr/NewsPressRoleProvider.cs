@@ -8,7 +8,10 @@ namespace NewsPress.Infastr
     public class NewsPressRoleProvider : RoleProvider
     {
         [Inject]
-        public IAccountRepository AccountRepository { get; set; }
+        public IKernel Kernel { get; set; }
+
+        // A repository on the context of the current request.
+        private IAccountRepository AccountRepository { get { return Kernel.Get<IAccountRepository>(); } }
 
         public override string[] GetRolesForUser(string username)
         {

@@ -11,17 +11,16 @@ namespace NewsPress.Infastr
     public class NinjectControlerFactory:DefaultControllerFactory
     {
         private IKernel ninjectKernel;
-        private NewsContext Ctx;
-        public NinjectControlerFactory(NewsContext ctx)
+        public NinjectControlerFactory()
         {
-            Ctx = ctx;
             ninjectKernel = new StandardKernel();
             AddBinding();
         }
         private void AddBinding()
         {
-            ninjectKernel.Bind<INewsRepository>().To<NewsRepository>().WithConstructorArgument("ctx",Ctx);
-            ninjectKernel.Bind<IAccountRepository>().To<AccountRepository>().WithConstructorArgument("ctx",Ctx);
+            ninjectKernel.Bind<NewsContext>().ToSelf().InScope(f => HttpContext.Current);
+            ninjectKernel.Bind<INewsRepository>().To<NewsRepository>();
+            ninjectKernel.Bind<IAccountRepository>().To<AccountRepository>();
 
         }
         protected override IController GetControllerInstance(System.Web.Routing.RequestContext requestContext, Type controllerType)

@@ -37,8 +37,29 @@ namespace NewsPress.Domain.Concrete
             return sBuilder.ToString();
         }
 
+        /// <summary>
+        /// Salted PBKDF2 hash of a password, stored as "pbkdf2$salt$hash" in Base64.
+        /// </summary>
+        public static string getPasswordHash(string input)
+        {
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, 16, 10000, HashAlgorithmName.SHA256))
+            {
+                return "pbkdf2$" + Convert.ToBase64String(pbkdf2.Salt) + "$" + Convert.ToBase64String(pbkdf2.GetBytes(32));
+            }
+        }
+
         private static bool verifyMd5Hash(string input, string hash)
         {
+            // Passwords stored before salting are plain MD5; the others are checked with their salt.
+            string[] parts = hash.Split('$');
+            if (parts.Length == 3 && parts[0] == "pbkdf2")
+            {
+                using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, Convert.FromBase64String(parts[1]), 10000, HashAlgorithmName.SHA256))
+                {
+                    return Convert.ToBase64String(pbkdf2.GetBytes(32)) == parts[2];
+                }
+            }
+
             // Hash the input.
             string hashOfInput = getMd5Hash(input);
 
@@ -71,7 +92,7 @@ namespace NewsPress.Domain.Concrete
         {
             if (user.UserId == 0)
             {
-                user.Password = getMd5Hash(user.Password);
+                user.Password = getPasswordHash(user.Password);
                 context.Users.Add(user);
             }
             else
@@ -122,7 +143,7 @@ namespace NewsPress.Domain.Concrete
         public void ChangePassword(string username, string newpassword)
         {
             User user = GetUserByName(username);
-            user.Password = getMd5Hash(newpassword);
+            user.Password = getPasswordHash(newpassword);
             context.Entry(user).State = EntityState.Modified;
             context.SaveChanges();
         }
@@ -148,6 +169,7 @@ namespace NewsPress.Domain.Concrete
             if (context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == role.ToUpper()) == null)
             {
                 context.Roles.Add(new UserRole { RoleName = role });
+                context.SaveChanges();
             }
         }
 

@@ -1,6 +1,7 @@
 using NewsPress.Domain.Entity;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace NewsPress.Domain.Concrete
 {
@@ -43,7 +44,7 @@ namespace NewsPress.Domain.Concrete
         {
             context.Database.ExecuteSqlCommand("CREATE UNIQUE INDEX IX_Users_Username ON Users (Username)");
 
-            var user = new User { Username = "admin", Password = AccountRepository.getMd5Hash("admin"), Status = true, UserProfile = new UserProfile { FirstName = "admin", LastName = "admin", LastVisit = DateTime.Now } };
+            var user = new User { Username = "admin", Password = AccountRepository.getPasswordHash(ConfigurationManager.AppSettings["AdminPassword"]), Status = true, UserProfile = new UserProfile { FirstName = "admin", LastName = "admin", LastVisit = DateTime.Now } };
             var z = new List<UserRole>
                 {
                     new UserRole {RoleName = "Admin", Users = new List<User> {user} },

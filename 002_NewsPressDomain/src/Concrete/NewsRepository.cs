@@ -28,6 +28,8 @@ namespace NewsPress.Domain.Concrete
         }
         public void DeleteNews(News news)
         {
+            // Load the comments, so that they are kept, detached from the deleted news.
+            context.Entry(news).Collection(f => f.Comments).Load();
             context.Entry(news).State = System.Data.Entity.EntityState.Deleted;
             context.SaveChanges();
         }
