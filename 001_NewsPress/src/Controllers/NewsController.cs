@@ -112,7 +112,7 @@ namespace NewsPress.Controllers
 
 
             }
-            return Redirect(returnUrl??Url.Action("Index", "News"));
+            return Redirect(returnUrl);
         }
 
         [Authorize(Roles="Writer")]
