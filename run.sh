@@ -18,7 +18,7 @@ start() {
     database
     dotnet build NewsPress.slnx -v q -nologo
     mkdir -p "$RUN/tmp"
-    MONO_IOMAP=all setsid fastcgi-mono-server4 /applications=/:"$ROOT/001_NewsPress/src" /socket=tcp:127.0.0.1:$FCGI >"$RUN/fastcgi.log" 2>&1 &
+    MONO_IOMAP=all setsid fastcgi-mono-server4 /applications=/:"$ROOT/NewsPress" /socket=tcp:127.0.0.1:$FCGI >"$RUN/fastcgi.log" 2>&1 &
     echo $! >"$RUN/fastcgi.pid"
     cat >"$RUN/nginx.conf" <<CONF
 pid $RUN/nginx.pid;
@@ -30,7 +30,7 @@ http {
     fastcgi_temp_path $RUN/tmp;
     server {
         listen 127.0.0.1:$PORT;
-        root $ROOT/001_NewsPress/src;
+        root $ROOT/NewsPress;
         location / {
             fastcgi_pass 127.0.0.1:$FCGI;
             include /etc/nginx/fastcgi_params;
