@@ -20,7 +20,7 @@ namespace NewsPress
         public static void RegisterGlobalFilters(GlobalFilterCollection filters)
         {
             filters.Add(new HandleErrorAttribute());
-            filters.Add(new ForcedLogoutAttribute(acr));
+            filters.Add(new ForcedLogoutAttribute(accountRepository));
         }
 
         public static void RegisterRoutes(RouteCollection routes)
@@ -49,6 +49,6 @@ namespace NewsPress
             kernel.Inject(Roles.Provider);
         }
 
-        static IAccountRepository acr = new AccountRepository(new NewsContext());
+        static IAccountRepository accountRepository = new AccountRepository(new NewsContext());
     }
 }

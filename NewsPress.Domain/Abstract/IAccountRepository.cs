@@ -14,7 +14,7 @@ namespace NewsPress.Domain.Abstract
         IEnumerable<UserRole> Roles { get; }
         void CreateRole(string role);
         bool DeleteRole(string role);
-        IEnumerable<User> GetUsersInRole(string role, string userToMath);
+        IEnumerable<User> GetUsersInRole(string role, string usernameToMatch);
         string[] GetRolesForUser(string username);
         void RemoveUserFromRole(string username, string role);
         void AddUserToRole(IEnumerable<User> users, string[] roles);

@@ -14,6 +14,6 @@ namespace NewsPress.Domain.Abstract
         Category GetCategoryById(int categoryId);
         Category GetCategoryByName(string category);
         IEnumerable<News> GetNewsByEnCategory(string enCategory);
-        void AddCommnet(Comment comment);
+        void AddComment(Comment comment);
     }
 }

@@ -48,7 +48,7 @@ namespace NewsPress.Domain.Concrete
             }
         }
 
-        private static bool verifyMd5Hash(string input, string hash)
+        private static bool verifyPasswordHash(string input, string hash)
         {
             // Passwords stored before salting are plain MD5; the others are checked with their salt.
             string[] parts = hash.Split('$');
@@ -112,7 +112,7 @@ namespace NewsPress.Domain.Concrete
             if (user != null)
             {
                 if (user.UserRoles.FirstOrDefault(f => f.RoleName == "Block") == null)
-                    return verifyMd5Hash(password, user.Password);
+                    return verifyPasswordHash(password, user.Password);
             }
 
             return false;
@@ -193,7 +193,7 @@ namespace NewsPress.Domain.Concrete
         /// <summary>
         /// Selects users by role and username.
         /// </summary>
-        public IEnumerable<User> GetUsersInRole(string role, string userToMath)
+        public IEnumerable<User> GetUsersInRole(string role, string usernameToMatch)
         {
             if (role == String.Empty)
             {
@@ -208,7 +208,7 @@ namespace NewsPress.Domain.Concrete
             }
 
             return (from user in userRole.Users
-                    where user.Username.ToUpper().Contains(userToMath.ToUpper()) || userToMath == String.Empty
+                    where user.Username.ToUpper().Contains(usernameToMatch.ToUpper()) || usernameToMatch == String.Empty
                     select user);
         }
 

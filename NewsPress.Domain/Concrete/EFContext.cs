@@ -45,7 +45,7 @@ namespace NewsPress.Domain.Concrete
             context.Database.ExecuteSqlCommand("CREATE UNIQUE INDEX IX_Users_Username ON Users (Username)");
 
             var user = new User { Username = "admin", Password = AccountRepository.getPasswordHash(ConfigurationManager.AppSettings["AdminPassword"]), Status = true, UserProfile = new UserProfile { FirstName = "admin", LastName = "admin", LastVisit = DateTime.Now } };
-            var z = new List<UserRole>
+            var roles = new List<UserRole>
                 {
                     new UserRole {RoleName = "Admin", Users = new List<User> {user} },
                     new UserRole {RoleName = "User", Users = new List<User> {user} },
@@ -53,7 +53,7 @@ namespace NewsPress.Domain.Concrete
                     new UserRole {RoleName = "Block"}
                 };
 
-            z.ForEach(a => context.Roles.Add(a));
+            roles.ForEach(a => context.Roles.Add(a));
             context.SaveChanges();
         }
     }

@@ -74,7 +74,7 @@ namespace NewsPress.Domain.Concrete
         }
 
 
-        public void AddCommnet(Comment comment)
+        public void AddComment(Comment comment)
         {
             context.Comments.Add(comment);
             context.SaveChanges();

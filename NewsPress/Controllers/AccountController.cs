@@ -55,8 +55,8 @@ namespace NewsPress.Controllers
                 // Если пользователь успешно создан, то авторизуем его
                 if (status == MembershipCreateStatus.Success)
                 {
-                    string[] roles = { userEntity.UserName };
-                    Roles.AddUsersToRoles(roles, new string[] { "User" });
+                    string[] usernames = { userEntity.UserName };
+                    Roles.AddUsersToRoles(usernames, new string[] { "User" });
                     FormsAuthentication.SetAuthCookie(userEntity.UserName, true /* createPersistentCookie */);
                     return RedirectToAction("UserProfile", "Account");
                 }

@@ -13,11 +13,11 @@ namespace NewsPress.Controllers
     [Authorize(Roles="Admin")]
     public class AdminController : Controller
     {
-        private IAccountRepository accaountRepo;
+        private IAccountRepository accountRepo;
 
         public AdminController(IAccountRepository accRepo)
         {
-            accaountRepo = accRepo;
+            accountRepo = accRepo;
         }
 
         //
@@ -33,7 +33,7 @@ namespace NewsPress.Controllers
         public ViewResult Users(int? page)
         {
             Pager<User> userPager = new Pager<User> {
-                Collections = accaountRepo.Users,
+                Collections = accountRepo.Users,
                 PageSize = 5,
                 PageIndex = page ?? 1,
             };
@@ -42,12 +42,12 @@ namespace NewsPress.Controllers
 
         public ViewResult UserDetail(int id)
         {
-            User user = accaountRepo.Users.FirstOrDefault(f => f.UserId == id);
+            User user = accountRepo.Users.FirstOrDefault(f => f.UserId == id);
             if (user == null)
                 throw new HttpException(404, "Страница не найдена");
             UserViewModel userModel = new UserViewModel {
                 User = user,
-                Roles = accaountRepo.Roles
+                Roles = accountRepo.Roles
             };
             return View(userModel);
         }

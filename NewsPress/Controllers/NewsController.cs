@@ -106,7 +106,7 @@ namespace NewsPress.Controllers
                     News = news
 
                 };
-                newsRepo.AddCommnet(newcomment);
+                newsRepo.AddComment(newcomment);
                 return Redirect(returnUrl);
 
 
