@@ -132,9 +132,7 @@ namespace NewsPress.Domain.Concrete
         /// </summary>
         public User GetUserByName(string username)
         {
-            User user = context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
-
-            return user;
+            return context.Users.FirstOrDefault(f => f.Username.ToUpper() == username.ToUpper());
         }
 
         /// <summary>
@@ -204,7 +202,7 @@ namespace NewsPress.Domain.Concrete
 
             if (userRole == null)
             {
-                throw new Exception((string.Format("Role {0} is no exist.", role)));
+                throw new Exception(string.Format("Role {0} is no exist.", role));
             }
 
             return (from user in userRole.Users
@@ -227,9 +225,7 @@ namespace NewsPress.Domain.Concrete
                 throw new Exception("User not exist.");
             }
 
-            string[] s = user.UserRoles.Select(f => f.RoleName).ToArray();
-
-            return s;
+            return user.UserRoles.Select(f => f.RoleName).ToArray();
         }
 
         /// <summary>
@@ -279,7 +275,7 @@ namespace NewsPress.Domain.Concrete
                 throw new Exception("Role shoud't be empry.");
             }
 
-            return context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == roleName.ToUpper()) == null ? false : true;
+            return context.Roles.FirstOrDefault(f => f.RoleName.ToUpper() == roleName.ToUpper()) != null;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace NewsPress.Infastr
         public void OnActionExecuting(ActionExecutingContext filterContext)
         {
             if(filterContext.HttpContext.User.Identity.IsAuthenticated)
-            {;
+            {
                 if(filterContext.HttpContext.User.IsInRole("Block"))
                 {
                    FormsAuthentication.SignOut();

@@ -10,7 +10,7 @@ namespace NewsPress.Infastr
         public IEnumerable<T> Collections { get; set; }
         public int TotalPages
         {
-            get { return (int)Math.Ceiling((decimal)Collections.Count() / (decimal)PageSize); }
+            get { return (int)Math.Ceiling((decimal)Collections.Count() / PageSize); }
         }
         public int PageSize { get; set; }
         public int? Minus { get; set; }
