@@ -38,13 +38,13 @@ namespace MariaDbProvider
 
         protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
-            Run(connection, true, "CREATE DATABASE " + SqlGenerator.Q(connection.Database) + " CHARACTER SET utf8mb4", null);
+            Run(connection, true, "CREATE DATABASE " + SqlGenerator.Quote(connection.Database) + " CHARACTER SET utf8mb4", null);
             Run(connection, false, DbCreateDatabaseScript(null, storeItemCollection), null);
         }
 
         protected override void DbDeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
-            Run(connection, true, "DROP DATABASE IF EXISTS " + SqlGenerator.Q(connection.Database), null);
+            Run(connection, true, "DROP DATABASE IF EXISTS " + SqlGenerator.Quote(connection.Database), null);
         }
 
         protected override string DbCreateDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
@@ -53,9 +53,9 @@ namespace MariaDbProvider
             var sets = storeItemCollection.GetItems<EntityContainer>().SelectMany(c => c.BaseEntitySets).ToList();
             foreach (var set in sets.OfType<EntitySet>())
             {
-                var columns = set.ElementType.Properties.Select(p => SqlGenerator.Q(p.Name) + " " + ColumnType(p)
+                var columns = set.ElementType.Properties.Select(p => SqlGenerator.Quote(p.Name) + " " + ColumnType(p)
                     + (p.Nullable ? " NULL" : " NOT NULL") + (p.IsStoreGeneratedIdentity ? " AUTO_INCREMENT" : ""));
-                sql.AppendFormat("CREATE TABLE {0} ({1}, PRIMARY KEY ({2})) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;\n", SqlGenerator.Q(set.Table ?? set.Name),
+                sql.AppendFormat("CREATE TABLE {0} ({1}, PRIMARY KEY ({2})) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;\n", SqlGenerator.Quote(set.Table ?? set.Name),
                     string.Join(", ", columns), Names(set.ElementType.KeyMembers));
             }
             foreach (var set in sets.OfType<AssociationSet>())
@@ -64,8 +64,8 @@ namespace MariaDbProvider
                 var principal = set.AssociationSetEnds[constraint.FromRole.Name].EntitySet;
                 var dependent = set.AssociationSetEnds[constraint.ToRole.Name].EntitySet;
                 sql.AppendFormat("ALTER TABLE {0} ADD CONSTRAINT {1} FOREIGN KEY ({2}) REFERENCES {3} ({4}){5};\n",
-                    SqlGenerator.Q(dependent.Table ?? dependent.Name), SqlGenerator.Q(set.Name), Names(constraint.ToProperties),
-                    SqlGenerator.Q(principal.Table ?? principal.Name), Names(constraint.FromProperties),
+                    SqlGenerator.Quote(dependent.Table ?? dependent.Name), SqlGenerator.Quote(set.Name), Names(constraint.ToProperties),
+                    SqlGenerator.Quote(principal.Table ?? principal.Name), Names(constraint.FromProperties),
                     constraint.FromRole.DeleteBehavior == OperationAction.Cascade ? " ON DELETE CASCADE" : "");
             }
             return sql.ToString();
@@ -73,7 +73,7 @@ namespace MariaDbProvider
 
         static string Names(System.Collections.Generic.IEnumerable<EdmMember> members)
         {
-            return string.Join(", ", members.Select(m => SqlGenerator.Q(m.Name)));
+            return string.Join(", ", members.Select(m => SqlGenerator.Quote(m.Name)));
         }
 
         static string ColumnType(EdmProperty property)

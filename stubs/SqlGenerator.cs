@@ -35,7 +35,7 @@ namespace MariaDbProvider
             return generator.command;
         }
 
-        internal static string Q(string name)
+        internal static string Quote(string name)
         {
             return "`" + name.Replace("`", "``") + "`";
         }
@@ -46,24 +46,24 @@ namespace MariaDbProvider
             if (query != null)
                 return Relation(query.Query, "").ToString();
             var target = ((DbModificationCommandTree)tree).Target;
-            var table = Table(target.Expression) + " AS " + Q(target.VariableName);
+            var table = Table(target.Expression) + " AS " + Quote(target.VariableName);
             rows[target.VariableName] = target.VariableName;
             var insert = tree as DbInsertCommandTree;
             if (insert != null)
             {
                 var sets = insert.SetClauses.Cast<DbSetClause>().ToList();
-                var sql = "INSERT INTO " + Table(target.Expression) + " (" + string.Join(", ", sets.Select(s => Q(((DbPropertyExpression)s.Property).Property.Name)))
-                    + ") VALUES (" + string.Join(", ", sets.Select(s => X(s.Value))) + ")";
+                var sql = "INSERT INTO " + Table(target.Expression) + " (" + string.Join(", ", sets.Select(s => Quote(((DbPropertyExpression)s.Property).Property.Name)))
+                    + ") VALUES (" + string.Join(", ", sets.Select(s => Sql(s.Value))) + ")";
                 if (insert.Returning == null)
                     return sql;
-                var key = Q(target.VariableName) + "." + Q(((DbScanExpression)target.Expression).Target.ElementType.KeyMembers[0].Name);
+                var key = Quote(target.VariableName) + "." + Quote(((DbScanExpression)target.Expression).Target.ElementType.KeyMembers[0].Name);
                 return sql + "; SELECT " + Columns(insert.Returning) + " FROM " + table + " WHERE ROW_COUNT() > 0 AND " + key + " = LAST_INSERT_ID()";
             }
             var update = tree as DbUpdateCommandTree;
             if (update != null)
-                return "UPDATE " + table + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(s => X(s.Property) + " = " + X(s.Value)))
-                    + " WHERE " + X(update.Predicate);
-            return "DELETE " + Q(target.VariableName) + " FROM " + table + " WHERE " + X(((DbDeleteCommandTree)tree).Predicate);
+                return "UPDATE " + table + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(s => Sql(s.Property) + " = " + Sql(s.Value)))
+                    + " WHERE " + Sql(update.Predicate);
+            return "DELETE " + Quote(target.VariableName) + " FROM " + table + " WHERE " + Sql(((DbDeleteCommandTree)tree).Predicate);
         }
 
         // The SELECT whose rows the variable 'row' ranges over.
@@ -74,23 +74,23 @@ namespace MariaDbProvider
             {
                 case DbExpressionKind.Scan:
                     rows[row] = row;
-                    return new Select { From = Table(e) + " AS " + Q(row) };
+                    return new Select { From = Table(e) + " AS " + Quote(row) };
                 case DbExpressionKind.Filter:
                     var filter = (DbFilterExpression)e;
                     select = Input(filter.Input.Expression, filter.Input.VariableName, false);
-                    select.Where = select.Where == null ? X(filter.Predicate) : "(" + select.Where + ") AND " + X(filter.Predicate);
+                    select.Where = select.Where == null ? Sql(filter.Predicate) : "(" + select.Where + ") AND " + Sql(filter.Predicate);
                     rows[row] = filter.Input.VariableName;
                     return select;
                 case DbExpressionKind.Sort:
                     var sort = (DbSortExpression)e;
                     select = Input(sort.Input.Expression, sort.Input.VariableName, false);
-                    select.Order = string.Join(", ", sort.SortOrder.Select(k => X(k.Expression) + (k.Ascending ? "" : " DESC")));
+                    select.Order = string.Join(", ", sort.SortOrder.Select(k => Sql(k.Expression) + (k.Ascending ? "" : " DESC")));
                     rows[row] = sort.Input.VariableName;
                     return select;
                 case DbExpressionKind.Limit:
                     var limit = (DbLimitExpression)e;
                     select = Input(limit.Argument, row, false);
-                    select.Limit = X(limit.Limit);
+                    select.Limit = Sql(limit.Limit);
                     return select;
                 case DbExpressionKind.Project:
                     var project = (DbProjectExpression)e;
@@ -102,11 +102,11 @@ namespace MariaDbProvider
                     select = Input(group.Input.Expression, group.Input.VariableName, false);
                     var names = ((RowType)((CollectionType)group.ResultType.EdmType).TypeUsage.EdmType).Properties;
                     select.Columns = string.Join(", ", group.Aggregates.Select((a, i) => ((DbFunctionAggregate)a).Function.Name.ToUpperInvariant()
-                        + "(" + X(a.Arguments[0]) + ") AS " + Q(names[i].Name)));
+                        + "(" + Sql(a.Arguments[0]) + ") AS " + Quote(names[i].Name)));
                     return select;
                 case DbExpressionKind.InnerJoin:
                     var join = (DbJoinExpression)e;
-                    return new Select { From = Table(join.Left) + " INNER JOIN " + Table(join.Right) + " ON " + X(join.JoinCondition) };
+                    return new Select { From = Table(join.Left) + " INNER JOIN " + Table(join.Right) + " ON " + Sql(join.JoinCondition) };
             }
             throw new NotSupportedException(e.ExpressionKind.ToString());
         }
@@ -121,7 +121,7 @@ namespace MariaDbProvider
         Select Derived(Select select, string row)
         {
             rows[row] = row;
-            return new Select { From = "(" + select + ") AS " + Q(row) };
+            return new Select { From = "(" + select + ") AS " + Quote(row) };
         }
 
         string Table(DbExpressionBinding input)
@@ -133,7 +133,7 @@ namespace MariaDbProvider
         static string Table(DbExpression scan)
         {
             var set = ((DbScanExpression)scan).Target;
-            return Q(set.Table ?? set.Name);
+            return Quote(set.Table ?? set.Name);
         }
 
         string Alias(string row)
@@ -148,10 +148,10 @@ namespace MariaDbProvider
         {
             var row = (DbNewInstanceExpression)projection;
             var names = ((RowType)row.ResultType.EdmType).Properties;
-            return string.Join(", ", row.Arguments.Select((a, i) => X(a) + " AS " + Q(names[i].Name)));
+            return string.Join(", ", row.Arguments.Select((a, i) => Sql(a) + " AS " + Quote(names[i].Name)));
         }
 
-        string X(DbExpression e)
+        string Sql(DbExpression e)
         {
             switch (e.ExpressionKind)
             {
@@ -160,7 +160,7 @@ namespace MariaDbProvider
                     var variable = property.Instance as DbVariableReferenceExpression;
                     // A join's row holds its inputs' rows by their variables' names.
                     var row = variable != null ? variable.VariableName : ((DbPropertyExpression)property.Instance).Property.Name;
-                    return Q(Alias(row)) + "." + Q(property.Property.Name);
+                    return Quote(Alias(row)) + "." + Quote(property.Property.Name);
                 case DbExpressionKind.ParameterReference:
                     return "@" + ((DbParameterReferenceExpression)e).ParameterName;
                 case DbExpressionKind.Constant:
@@ -170,9 +170,9 @@ namespace MariaDbProvider
                 case DbExpressionKind.Null:
                     return "NULL";
                 case DbExpressionKind.IsNull:
-                    return "(" + X(((DbIsNullExpression)e).Argument) + " IS NULL)";
+                    return "(" + Sql(((DbIsNullExpression)e).Argument) + " IS NULL)";
                 case DbExpressionKind.Not:
-                    return "(NOT " + X(((DbNotExpression)e).Argument) + ")";
+                    return "(NOT " + Sql(((DbNotExpression)e).Argument) + ")";
                 case DbExpressionKind.And:
                     return Binary(e, " AND ");
                 case DbExpressionKind.Or:
@@ -182,7 +182,7 @@ namespace MariaDbProvider
                 case DbExpressionKind.Function:
                     var function = (DbFunctionExpression)e;
                     if (function.Function.Name == "ToUpper")
-                        return "UPPER(" + X(function.Arguments[0]) + ")";
+                        return "UPPER(" + Sql(function.Arguments[0]) + ")";
                     break;
             }
             throw new NotSupportedException(e.ExpressionKind.ToString());
@@ -191,7 +191,7 @@ namespace MariaDbProvider
         string Binary(DbExpression e, string op)
         {
             var binary = (DbBinaryExpression)e;
-            return "(" + X(binary.Left) + op + X(binary.Right) + ")";
+            return "(" + Sql(binary.Left) + op + Sql(binary.Right) + ")";
         }
     }
 }
