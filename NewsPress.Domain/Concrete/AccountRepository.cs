@@ -42,9 +42,19 @@ namespace NewsPress.Domain.Concrete
         /// </summary>
         public static string getPasswordHash(string input)
         {
-            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, 16, 10000, HashAlgorithmName.SHA256))
+            byte[] salt = new byte[16];
+            using (RandomNumberGenerator random = RandomNumberGenerator.Create())
             {
-                return "pbkdf2$" + Convert.ToBase64String(pbkdf2.Salt) + "$" + Convert.ToBase64String(pbkdf2.GetBytes(32));
+                random.GetBytes(salt);
+            }
+            return "pbkdf2$" + Convert.ToBase64String(salt) + "$" + getPbkdf2Hash(input, salt);
+        }
+
+        private static string getPbkdf2Hash(string input, byte[] salt)
+        {
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, salt, 10000, HashAlgorithmName.SHA256))
+            {
+                return Convert.ToBase64String(pbkdf2.GetBytes(32));
             }
         }
 
@@ -53,12 +63,7 @@ namespace NewsPress.Domain.Concrete
             // Passwords stored before salting are plain MD5; the others are checked with their salt.
             string[] parts = hash.Split('$');
             if (parts.Length == 3 && parts[0] == "pbkdf2")
-            {
-                using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(input, Convert.FromBase64String(parts[1]), 10000, HashAlgorithmName.SHA256))
-                {
-                    return Convert.ToBase64String(pbkdf2.GetBytes(32)) == parts[2];
-                }
-            }
+                return getPbkdf2Hash(input, Convert.FromBase64String(parts[1])) == parts[2];
 
             // Hash the input.
             string hashOfInput = getMd5Hash(input);
